@@ -38,10 +38,9 @@ public class Bridge : MonoBehaviour
 		}
 	}
 	/// <summary>
-	/// Unity does not call a method with this name, so collisions are re-enabled only by a later
-	/// trigger entry from above.
+	/// Leaving the trigger re-enables collisions with the bridge.
 	/// </summary>
-	public void OnTriggerLeave(Collider other)
+	public void OnTriggerExit(Collider other)
 	{
 		if (other.gameObject.tag == "Lemming") {
 			Physics.IgnoreCollision(other, colliderBox, false);

@@ -83,10 +83,9 @@ public class Elevator : MonoBehaviour
 
             transform.position = nextPosition;
 
-            // The query runs only after moving half the box height. With a size.y of 2 it runs
-            // once per unit travelled. The movement step is signed, so a descending elevator never
-            // reaches this threshold.
-            if(destroyExplodables && movedYSinceLastExplosionCheck >= halfExtents.y)
+            // The query runs only after moving half the box height, up or down. With a size.y of 2
+            // it runs once per unit travelled.
+            if(destroyExplodables && Mathf.Abs(movedYSinceLastExplosionCheck) >= halfExtents.y)
             {
                 int collidersCount = Physics.OverlapBoxNonAlloc(transform.position, halfExtents, checkColliders, Quaternion.identity, explodableLayerMask.value, QueryTriggerInteraction.Ignore);
 

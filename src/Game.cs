@@ -182,18 +182,18 @@ public class Game : MonoBehaviour
             vignettingStarted = true;
         }
 
-        // For example, 125.4 seconds gives "02:05". The seconds part can round to "60", as with
-        // 59.6 shown as "00:60".
-        global.hud.labelTime.text = "" + Mathf.Floor(timeLeft / 60).ToString("00") + ":" + (timeLeft % 60).ToString("00");
+        // For example, 125.4 seconds gives "02:05" and 59.6 gives "00:59".
+        global.hud.labelTime.text = "" + Mathf.Floor(timeLeft / 60).ToString("00") + ":" + Mathf.Floor(timeLeft % 60).ToString("00");
 
-        // Tiers are checked from best to worst. The bump animation plays only when the tier
-        // actually changes.
+        // Tiers are checked from best to worst. The bump animation and the star's image change
+        // only when the tier actually changes.
         if(timeLeft > timeGold && GameEngineSingleton<PlayerProfile>.Instance.timeBonus == 0)
         {
             if(possibleStar != 1)
             {
                 possibleStar = 1;
                 global.hud.imageStarRunning.GetComponent<Animator>().Play("StarBumpAnimation", 0, 0f);
+                ChangeImage();
             }
         }
         else if(timeLeft > timeSilver && GameEngineSingleton<PlayerProfile>.Instance.timeBonus == 0)
@@ -202,6 +202,7 @@ public class Game : MonoBehaviour
             {
                 possibleStar = 2;
                 global.hud.imageStarRunning.GetComponent<Animator>().Play("StarBumpAnimation", 0, 0f);
+                ChangeImage();
             }
         }
         else if(timeLeft > timeBronze && GameEngineSingleton<PlayerProfile>.Instance.timeBonus == 0)
@@ -210,6 +211,7 @@ public class Game : MonoBehaviour
             {
                 possibleStar = 3;
                 global.hud.imageStarRunning.GetComponent<Animator>().Play("StarBumpAnimation", 0, 0f);
+                ChangeImage();
             }
         }
         else
@@ -218,6 +220,7 @@ public class Game : MonoBehaviour
             {
                 possibleStar = 4;
                 global.hud.imageStarRunning.GetComponent<Animator>().Play("StarDoneAnimation", 0, 0f);
+                ChangeImage();
             }
         }
     }
@@ -438,7 +441,7 @@ public class Game : MonoBehaviour
 			return false;
 		}
 
-		if(ability != Ability.Explode && lemming.ability != Ability.None)
+		if(ability != Ability.Explode && lemming.ability != Ability.Walker)
 		{
 			return false;
 		}

@@ -101,10 +101,9 @@ public class GameEngineAudio : GameEngineSingleton<GameEngineAudio>
     {
         if (audioFade)
         {
-            // The step per frame is diff × deltaTime × fadeTime, so fadeTime acts as a rate and a
-            // fade takes 1/fadeTime seconds. From 0.2 to 1.0 with fadeTime 2 the volume rises 1.6
-            // per second and ends after 0.5 s.
-            float newVolume = audioSourceBackground.volume + audioFadeDiff * Time.deltaTime * audioFadeTime;
+            // The step per frame is diff × deltaTime / fadeTime, so a fade takes fadeTime seconds.
+            // From 0.2 to 1.0 with fadeTime 2 the volume rises 0.4 per second and ends after 2 s.
+            float newVolume = audioSourceBackground.volume + audioFadeDiff * Time.deltaTime / audioFadeTime;
 
             if (audioFadeUp)
             {

@@ -29,7 +29,7 @@ using System.Collections.Generic;
 
         plist = new GameEnginePropertyList();
 
-        if (!plist.LoadFromFile(GameEngineStorage.GetAbsoluteExistingStoragePath(localCacheFileName), "PATCH_STORAGE_KEY_PLACEHOLDER")) {
+        if (!plist.LoadFromFile(GameEngineStorage.GetAbsoluteExistingStoragePath(localCacheFileName), "PATCH_STORAGE_KEY_PLACEHOLDER_32")) {
             Debug.Log("Patch: No local cached patch available");
             plist = new GameEnginePropertyList();
         }else {
@@ -75,7 +75,7 @@ using System.Collections.Generic;
 
         GameEnginePropertyList patchList = new GameEnginePropertyList();
         patchList.LoadFromString(www.text);
-        patchList.SaveToFile(GameEngineStorage.GetAbsoluteStoragePath(localCacheFileName), "PATCH_STORAGE_KEY_PLACEHOLDER");
+        patchList.SaveToFile(GameEngineStorage.GetAbsoluteStoragePath(localCacheFileName), "PATCH_STORAGE_KEY_PLACEHOLDER_32");
 
 
 

@@ -28,7 +28,7 @@ public class GameEngineStorage : GameEngineSingleton<GameEngineStorage>
 
     public string storageFileName = string.Empty;
 
-    private const string storageKey = "STORAGE_KEY_PLACEHOLDER";
+    private const string storageKey = "STORAGE_KEY_PLACEHOLDER_32_BYTES";
 
 
     public static string GetInternalStoragePath(string fileName)
