@@ -103,11 +103,13 @@ namespace UnityEngine
                 if (!g.destroyed) g.SendMessage("OnApplicationQuit", SendMessageOptions.DontRequireReceiver);
         }
 
-        /// A fresh start, as at a new launch: every object, scene, invoke and static subscription gone.
+        /// A fresh start, as at a new launch: every object, scene, resource, invoke and static
+        /// subscription gone; the host registers its scenes again.
         public static void Reset()
         {
             foreach (GameObject g in objects) { g.destroyed = true; foreach (Component c in g.components) c.destroyed = true; }
             objects.Clear(); toStart.Clear(); invokers.Clear(); coroutines.Clear(); toDestroy.Clear(); exceptions.Clear();
+            scenes.Clear(); resources.Clear();
             pendingScene = null;
             Application.loadedLevelName = string.Empty;
             Time.Reset();
