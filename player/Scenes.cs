@@ -350,7 +350,7 @@ public static class Scenes
             Box("WallRight", 8.25f, 4, 0.5f, 2.5f);
             Material belt = new Material();
             new GameObject("ConveyorBelt").AddComponent<ConveyorBelt>().beltMaterial = belt;
-            ElevatorObject("Elevator", 1, -0.25f, 2.75f, 1.5f);
+            ElevatorObject("Elevator", 1, -0.75f, 2.75f, 3f);
             ExplodableObject("Crate", 1, 1.5f, 0.8f, Vector3.one);
             SpawnerObject(-7, 1.5f, 3);
             GoalObject(7, 3.5f, 1);

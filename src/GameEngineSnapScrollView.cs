@@ -204,7 +204,7 @@ public class GameEngineSnapScrollView : MonoBehaviour, IBeginDragHandler, IDragH
             scrollRect.horizontalNormalizedPosition = horizontalScroll;
             scrollRect.verticalNormalizedPosition=  verticalScroll;
 
-            contentSize             = contentMaxPosition - contentMinPosition;
+            this.contentSize        = contentMaxPosition - contentMinPosition;
 
             // define pages and their locations
             for (int i = 0; i < pages; i++)

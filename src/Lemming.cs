@@ -81,14 +81,16 @@ public class Lemming : MonoBehaviour
     void OnCollisionEnter(Collision collision)
     {
         Vector3 normal = collision.contacts[0].normal;
-        if(normal.y > 0.5f)
+        // Only something rising above the feet is a wall; a flush neighbouring platform is not,
+        // and is stepped on even when first touched at its side.
+        bool flush = collision.collider.bounds.max.y <= collider.bounds.min.y + 0.01f;
+        if(normal.y > 0.5f || flush)
         {
             Elevator elevator = collision.gameObject.GetComponentInParent<Elevator>();
             if(elevator != null)
                 elevator.OnTriggered();
         }
-        // Only something rising above the feet is a wall; a flush neighbouring platform is not.
-        else if(walking && normal.x * direction < -0.5f && collision.collider.bounds.max.y > collider.bounds.min.y + 0.01f)
+        else if(walking && normal.x * direction < -0.5f)
         {
             SetDirection(-direction);
         }

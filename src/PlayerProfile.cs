@@ -1,5 +1,4 @@
 using UnityEngine;
-using System.Collections.Generic;
 
 /// <summary>
 /// The player's progress, kept in the storage under "Levels/&lt;level&gt;/...": unlocked levels, medals
@@ -12,9 +11,6 @@ public class PlayerProfile : GameEngineSingleton<PlayerProfile>
     public string lastPlayedLevel;
     public string returnToMenuAfterGame;
     public bool returnedFromGame;
-
-    // Comma separated names of the levels that have stars, so they can be counted.
-    private const string starredLevelsKey = "LevelsWithStars";
 
     static GameEnginePropertyList plist
     {
@@ -56,28 +52,18 @@ public class PlayerProfile : GameEngineSingleton<PlayerProfile>
     public void SetLevelStars(string levelName, int stars)
     {
         plist.setInt(Key(levelName, "Stars"), stars);
-        string starred = plist.getString(starredLevelsKey, string.Empty);
-        if (!("," + starred + ",").Contains("," + levelName + ","))
-            plist.setString(starredLevelsKey, starred.Length > 0 ? starred + "," + levelName : levelName);
         Save();
     }
 
-    List<string> StarredLevels()
-    {
-        List<string> levels = new List<string>(plist.getString(starredLevelsKey, string.Empty).Split(new[] { ',' }, System.StringSplitOptions.RemoveEmptyEntries));
-        // Stars of the scenes' levels are counted even if the list misses them.
-        for (int i = 1; i <= Application.levelCount; i++)
-            if (!levels.Contains("Level_" + i) && plist.ContainsKey(Key("Level_" + i, "Stars")))
-                levels.Add("Level_" + i);
-        return levels;
-    }
-
+    /// <summary>
+    /// Counts the medals of the levels Level_1 to Level_N, one for each scene.
+    /// </summary>
     public void GetAllLevelStars(out int gold, out int silver, out int bronze, out int levelsWithStars)
     {
         gold = silver = bronze = levelsWithStars = 0;
-        foreach (string levelName in StarredLevels())
+        for (int i = 1; i <= Application.levelCount; i++)
         {
-            int stars = GetLevelStars(levelName);
+            int stars = GetLevelStars("Level_" + i);
             if (stars == 1) gold++;
             else if (stars == 2) silver++;
             else if (stars == 3) bronze++;

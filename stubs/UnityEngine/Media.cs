@@ -113,54 +113,17 @@ namespace UnityEngine
 
     public class Material : Object
     {
-        public Texture mainTexture;
         public Vector2 mainTextureOffset;
-        public Color color = Color.white;
     }
 
     public class Renderer : Component
     {
         public bool enabled = true;
-        public Material sharedMaterial;
-        Material instance;
-
-        // As in Unity, reading material first swaps in a copy owned by this renderer.
-        public Material material
-        {
-            get { if (sharedMaterial != null && sharedMaterial != instance) sharedMaterial = instance = Instantiate(sharedMaterial); return sharedMaterial; }
-            set { sharedMaterial = instance = value; }
-        }
-        internal override Component CloneComponent()
-        {
-            Renderer copy = (Renderer)base.CloneComponent();
-            copy.instance = null;
-            return copy;
-        }
     }
-
-    public class MeshRenderer : Renderer { }
 
     public class SkinnedMeshRenderer : Renderer
     {
         public Mesh sharedMesh;
-    }
-
-    public class MeshFilter : Component
-    {
-        public Mesh sharedMesh;
-        Mesh instance;
-
-        public Mesh mesh
-        {
-            get { if (sharedMesh != null && sharedMesh != instance) sharedMesh = instance = Instantiate(sharedMesh); return sharedMesh; }
-            set { sharedMesh = instance = value; }
-        }
-        internal override Component CloneComponent()
-        {
-            MeshFilter copy = (MeshFilter)base.CloneComponent();
-            copy.instance = null;
-            return copy;
-        }
     }
 
     public class AudioClip : Object
