@@ -3,7 +3,8 @@ using System.Collections.Generic;
 
 /// <summary>
 /// The engine's root singleton: the active build configuration, the current location, screen
-/// change notices, the rating prompt, and the start of the engine services.
+/// change notices (the cameras' field of view follows the screen), the rating prompt, and the
+/// start of the engine services.
 /// </summary>
 public class GameEngine : GameEngineConfiguration<GameEngine>
 {
@@ -45,6 +46,12 @@ public class GameEngine : GameEngineConfiguration<GameEngine>
         screenWidth = Screen.width;
         screenHeight = Screen.height;
         screenOrientation = Screen.orientation;
+        GameEngineSingleton<GameEngineCamera>.Instance.UpdateCameraFOV_VerticalMinus();
+    }
+
+    void OnLevelWasLoaded(int level)
+    {
+        GameEngineSingleton<GameEngineCamera>.Instance.UpdateCameraFOV_VerticalMinus();
     }
 
     void Update()
@@ -54,6 +61,7 @@ public class GameEngine : GameEngineConfiguration<GameEngine>
             screenWidth = Screen.width;
             screenHeight = Screen.height;
             screenOrientation = Screen.orientation;
+            GameEngineSingleton<GameEngineCamera>.Instance.UpdateCameraFOV_VerticalMinus();
             if (screenPropertiesChanged != null)
                 screenPropertiesChanged();
         }

@@ -288,17 +288,21 @@ public class InputTests
     [Fact]
     public void CameraWidensTheVerticalFieldOfViewToKeepTheDesignWidthOnA4By3Screen()
     {
-        World.Launch();
+        World.Launch("Level_1");
         Camera a = null, b = null;
         Engine.Build(() => (a, b) = (new GameObject("A").AddComponent<Camera>(), new GameObject("B").AddComponent<Camera>()));
         Func<float, float, float> horizontal = (fov, aspect) => 2 * MathF.Atan(MathF.Tan(fov * Mathf.Deg2Rad / 2) * aspect);
         (Screen.width, Screen.height) = (1024, 768);
-        GameEngineCamera.Instance.UpdateCameraFOV_VerticalMinus();
+        Engine.Frame(1f / 60f);
         Assert.Equal(horizontal(60, 1136f / 640f), horizontal(a.fieldOfView, 4f / 3f), 4);
         Assert.Equal(a.fieldOfView, b.fieldOfView);
         (Screen.width, Screen.height) = (1136, 640);
         GameEngineCamera.Instance.UpdateCameraFOV_VerticalMinus(a);
         Assert.Equal((60, true), (MathF.Round(a.fieldOfView, 3), b.fieldOfView > 70));
+        (Screen.width, Screen.height) = (1024, 768);
+        Application.LoadLevel("Level_1");
+        Engine.Frame(1f / 60f);
+        Assert.Equal(b.fieldOfView, Camera.main.fieldOfView);
     }
 
     [Fact]
