@@ -30,12 +30,24 @@ public static class Program
             {
                 case "click": Console.WriteLine(Click(argument) ? "clicked " + argument : "no active button " + argument); break;
                 case "tap": Console.WriteLine(Tap(int.Parse(argument)) ? "tapped lemming " + argument : "no lemming " + argument); break;
-                case "wait": Engine.Run(float.Parse(argument, System.Globalization.CultureInfo.InvariantCulture)); break;
+                case "wait": Wait(float.Parse(argument, System.Globalization.CultureInfo.InvariantCulture)); break;
                 case "show": Show(); break;
                 default: Console.WriteLine("commands: click NAME, tap N, wait SECONDS, show"); break;
             }
         }
         Engine.Quit();
+    }
+
+    /// <summary>
+    /// Runs frames of 1/60 s, each given a little real time for downloads to arrive.
+    /// </summary>
+    static void Wait(float seconds)
+    {
+        for (float t = 0; t < seconds - 0.0001f; t += 1f / 60f)
+        {
+            Engine.Frame(1f / 60f);
+            System.Threading.Thread.Sleep(2);
+        }
     }
 
     /// <summary>
