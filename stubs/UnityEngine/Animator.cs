@@ -6,7 +6,6 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum AnimatorUpdateMode { Normal, AnimatePhysics, UnscaledTime }
 
     public class StateMachineBehaviour : Object
     {
@@ -19,7 +18,6 @@ namespace UnityEngine
     {
         internal string name;
         public float normalizedTime, length;
-        public int shortNameHash { get { return Animator.StringToHash(name); } }
         public bool IsName(string stateName) { return stateName == name; }
     }
 
@@ -31,15 +29,6 @@ namespace UnityEngine
         List<State> states = new List<State>();
         List<Layer> layers = new List<Layer>();
         bool stopped;
-        public float speed = 1f;
-        public AnimatorUpdateMode updateMode;
-
-        public static int StringToHash(string name)
-        {
-            int h = 0;
-            if (name != null) foreach (char ch in name) h = unchecked(h * 31 + ch);
-            return h;
-        }
 
         // Host hook: defines a state; the first state of a layer is its default. When next is set, the
         // state goes there once its normalizedTime reaches 1, otherwise it holds.
@@ -107,7 +96,7 @@ namespace UnityEngine
             }
         }
 
-        internal static void UpdateAll(float dt, float unscaledDt)
+        internal static void UpdateAll(float dt)
         {
             foreach (Animator a in Object.FindObjectsOfType<Animator>())
                 for (int i = 0; i < a.layers.Count; i++)
@@ -117,7 +106,7 @@ namespace UnityEngine
                     if (l.state == null) continue;
                     if (!l.entered) a.Switch(i, l.state, 0f);
                     State s = l.state;
-                    l.time += (a.updateMode == AnimatorUpdateMode.UnscaledTime ? unscaledDt : dt) * a.speed / s.length;
+                    l.time += dt / s.length;
                     a.Notify(i, (b, info) => b.OnStateUpdate(a, info, i));
                     if (l.state == s && l.time >= 1f && s.next != null) a.Play(s.next, i);
                 }

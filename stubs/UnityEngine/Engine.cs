@@ -82,7 +82,7 @@ namespace UnityEngine
             ForEachScript("Update");
             RunInvokes();
             RunCoroutines();
-            Animator.UpdateAll(Time.deltaTime, Time.unscaledDeltaTime);
+            Animator.UpdateAll(Time.deltaTime);
             ForEachScript("LateUpdate");
             foreach (KeyValuePair<Object, float> d in toDestroy.ToArray())
                 if (d.Value <= Time.time) { toDestroy.Remove(d); DestroyNow(d.Key); }

@@ -16,13 +16,7 @@ namespace UnityEngine.EventSystems
 
     public class BaseEventData
     {
-        readonly EventSystem system;
-        public BaseEventData(EventSystem eventSystem) { system = eventSystem; }
-        public GameObject selectedObject
-        {
-            get { return system.currentSelectedGameObject; }
-            set { system.SetSelectedGameObject(value, this); }
-        }
+        public BaseEventData(EventSystem eventSystem) { }
     }
 
     public class PointerEventData : BaseEventData
@@ -74,9 +68,9 @@ namespace UnityEngine.EventSystems
         void OnEnable() { current = this; }
         void OnDisable() { if (current == this) current = null; }
 
-        public void SetSelectedGameObject(GameObject selected) { SetSelectedGameObject(selected, new BaseEventData(this)); }
-        public void SetSelectedGameObject(GameObject selected, BaseEventData pointer)
+        public void SetSelectedGameObject(GameObject selected)
         {
+            BaseEventData pointer = new BaseEventData(this);
             if (alreadySelecting) { Debug.LogError("Attempting to select " + selected + " while already selecting an object."); return; }
             if (selected == this.selected) return;
             alreadySelecting = true;

@@ -34,7 +34,7 @@ namespace UnityEngine
     {
         public float fieldOfView = 60f;
 
-        public static Camera main { get { return FindObjectsOfType<Camera>().FirstOrDefault(c => c.CompareTag("MainCamera")); } }
+        public static Camera main { get { return FindObjectsOfType<Camera>().FirstOrDefault(c => c.tag == "MainCamera"); } }
 
         // Perspective projection; fieldOfView is vertical, the aspect that of the screen.
         public Vector3 WorldToScreenPoint(Vector3 world)

@@ -155,7 +155,6 @@ namespace UnityEngine
                 if (includeInactive || g.activeInHierarchy) list.AddRange(g.GetComponents<T>());
             return list.ToArray();
         }
-        public T GetComponentInChildren<T>() { return GetComponentsInChildren<T>().FirstOrDefault(); }
 
         internal IEnumerable<GameObject> Descendants(bool self)
         {
@@ -180,7 +179,6 @@ namespace UnityEngine
             if (name.Contains("/")) name = name.Substring(name.LastIndexOf('/') + 1);
             return Engine.ActiveObjects().FirstOrDefault(g => g.name == name);
         }
-        public static GameObject FindWithTag(string tag) { return Engine.ActiveObjects().FirstOrDefault(g => g.tag == tag); }
         public static GameObject[] FindGameObjectsWithTag(string tag) { return Engine.ActiveObjects().Where(g => g.tag == tag).ToArray(); }
 
         // Copies the hierarchy and every component, then points references into the original
@@ -263,9 +261,7 @@ namespace UnityEngine
         public T GetComponent<T>() { return gameObject.GetComponent<T>(); }
         public T[] GetComponents<T>() { return gameObject.GetComponents<T>(); }
         public T GetComponentInParent<T>() { return gameObject.GetComponentInParent<T>(); }
-        public T GetComponentInChildren<T>() { return gameObject.GetComponentInChildren<T>(); }
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return gameObject.GetComponentsInChildren<T>(includeInactive); }
-        public bool CompareTag(string t) { return gameObject.tag == t; }
         public void SendMessage(string methodName, SendMessageOptions options = SendMessageOptions.RequireReceiver) { gameObject.SendMessage(methodName, options); }
         public void SendMessage(string methodName, object value, SendMessageOptions options = SendMessageOptions.RequireReceiver) { gameObject.SendMessage(methodName, value, options); }
     }
@@ -312,7 +308,6 @@ namespace UnityEngine
         }
         public void CancelInvoke() { invokes.Clear(); }
         public void CancelInvoke(string methodName) { invokes.RemoveAll(i => i.method == methodName); }
-        public bool IsInvoking(string methodName) { return invokes.Any(i => i.method == methodName); }
 
         public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartCoroutine(this, routine); }
         public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
@@ -322,9 +317,7 @@ namespace UnityEngine
             if (m == null) { Debug.LogError("Coroutine '" + methodName + "' couldn't be started!"); return null; }
             return StartCoroutine((IEnumerator)m.Invoke(this, value == null ? null : new[] { value }));
         }
-        public void StopAllCoroutines() { Engine.StopCoroutines(this); }
 
-        public static void print(object message) { Debug.Log(message); }
     }
 
     public class Transform : Component, IEnumerable
@@ -378,12 +371,6 @@ namespace UnityEngine
             parentValue.children.Remove(this);
             parentValue.children.Add(this);
         }
-        public void SetAsFirstSibling()
-        {
-            if (parentValue == null) return;
-            parentValue.children.Remove(this);
-            parentValue.children.Insert(0, this);
-        }
         public int GetSiblingIndex() { return parentValue == null ? Engine.RootIndex(gameObject) : parentValue.children.IndexOf(this); }
 
         public Transform Find(string n) { return children.FirstOrDefault(c => c.gameObject.name == n); }
@@ -417,6 +404,5 @@ namespace UnityEngine
             Vector3 d = Quaternion.Inverse(localRotation) * (p - localPosition);
             return new Vector3(d.x / localScale.x, d.y / localScale.y, d.z / localScale.z);
         }
-        public void Translate(Vector3 delta) { position = position + delta; }
     }
 }

@@ -142,7 +142,6 @@ namespace UnityEngine
         }
         public static bool GetIgnoreCollision(Collider a, Collider b) { return ignored.Contains(new Pair(a, b)); }
         public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true) { ignoredLayers[layer1, layer2] = ignoredLayers[layer2, layer1] = ignore; }
-        public static bool GetIgnoreLayerCollision(int layer1, int layer2) { return ignoredLayers[layer1, layer2]; }
         static bool Ignored(Collider a, Collider b) { return ignoredLayers[a.gameObject.layer, b.gameObject.layer] || ignored.Contains(new Pair(a, b)); }
 
         static float A(Vector3 v, int i) { return i == 0 ? v.x : i == 1 ? v.y : v.z; }

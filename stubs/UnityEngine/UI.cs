@@ -10,7 +10,7 @@ namespace UnityEngine
     public class RectTransform : Transform
     {
         public enum Axis { Horizontal, Vertical }
-        public Vector2 sizeDelta, anchorMin, anchorMax, offsetMin, offsetMax;
+        public Vector2 sizeDelta, offsetMin, offsetMax;
         public Vector2 pivot = new Vector2(0.5f, 0.5f);
 
         public Vector2 anchoredPosition
@@ -42,13 +42,11 @@ namespace UnityEngine.UI
     public class Text : Graphic
     {
         public string text = string.Empty;
-        public int fontSize = 14;
     }
 
     public class Image : Graphic
     {
         public Sprite sprite;
-        public float fillAmount = 1f;
     }
 
     public struct Navigation
@@ -140,6 +138,6 @@ namespace UnityEngine.UI
 
     public class LayoutElement : MonoBehaviour
     {
-        public float minWidth = -1, minHeight = -1, preferredWidth = -1, preferredHeight = -1;
+        public float minWidth = -1, minHeight = -1;
     }
 }
