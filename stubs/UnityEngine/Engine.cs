@@ -334,30 +334,27 @@ namespace UnityEngine
             foreach (Coroutine co in coroutines.Where(c => c.owner == mb).ToList()) { co.done = true; coroutines.Remove(co); }
         }
 
-        class Wait { public Func<bool> ready; public int frame; }
-        static Dictionary<Coroutine, Wait> waits = new Dictionary<Coroutine, Wait>();
-
+        // Runs the routine to its next yield and notes what it waits for: the next frame, and then a
+        // yield instruction, another coroutine or a nested routine.
         static void Step(Coroutine co)
         {
-            waits.Remove(co);
             bool more;
             try { more = co.routine.MoveNext(); }
             catch (Exception e) { Report(e); more = false; }
             if (!more) { co.done = true; coroutines.Remove(co); return; }
             object current = co.routine.Current;
-            Wait w = new Wait { frame = Time.frameCount + 1 };
-            if (current is CustomYieldInstruction y) w.ready = () => !y.keepWaiting;
-            else if (current is Coroutine other) w.ready = () => other.done;
-            else if (current is IEnumerator nested) { Coroutine inner = StartCoroutine(co.owner, nested); w.ready = () => inner == null || inner.done; }
-            waits[co] = w;
+            co.resumeFrame = Time.frameCount + 1;
+            co.ready = null;
+            if (current is CustomYieldInstruction y) co.ready = () => !y.keepWaiting;
+            else if (current is Coroutine other) co.ready = () => other.done;
+            else if (current is IEnumerator nested) { Coroutine inner = StartCoroutine(co.owner, nested); co.ready = () => inner == null || inner.done; }
         }
 
         static void RunCoroutines()
         {
             foreach (Coroutine co in coroutines.ToArray())
             {
-                if (co.done || !waits.TryGetValue(co, out Wait w)) continue;
-                if (Time.frameCount < w.frame || (w.ready != null && !w.ready())) continue;
+                if (co.done || Time.frameCount < co.resumeFrame || (co.ready != null && !co.ready())) continue;
                 Step(co);
             }
         }

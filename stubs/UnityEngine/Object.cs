@@ -287,6 +287,8 @@ namespace UnityEngine
         internal IEnumerator routine;
         internal MonoBehaviour owner;
         internal bool done;
+        internal int resumeFrame;
+        internal Func<bool> ready;
     }
 
     public class MonoBehaviour : Behaviour

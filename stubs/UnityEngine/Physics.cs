@@ -17,7 +17,7 @@ namespace UnityEngine
         public bool useGravity = true, isKinematic;
         public float mass = 1f;
         public RigidbodyConstraints constraints;
-        internal Vector3 velocityChange, stepVelocity;
+        internal Vector3 velocityChange;
 
         public Vector3 position { get { return transform.position; } set { transform.position = value; } }
 
@@ -95,11 +95,8 @@ namespace UnityEngine
     public class Collision
     {
         public Collider collider;
-        public Rigidbody rigidbody;
-        public Vector3 relativeVelocity;
         public ContactPoint[] contacts;
         public GameObject gameObject { get { return collider.gameObject; } }
-        public Transform transform { get { return collider.transform; } }
     }
 
     public struct RaycastHit
@@ -107,8 +104,6 @@ namespace UnityEngine
         public Vector3 point, normal;
         public float distance;
         public Collider collider;
-        public Transform transform { get { return collider?.transform; } }
-        public Rigidbody rigidbody { get { return collider?.attachedRigidbody; } }
     }
 
     public static class Physics
@@ -227,7 +222,6 @@ namespace UnityEngine
                 free[i] = ((int)rb.constraints & (2 << i)) == 0;
                 if (!free[i]) v -= Axis(i, A(v, i));
             }
-            rb.stepVelocity = v;
             List<Shape> own = shapes.Where(s => s.rb == rb).ToList();
             List<Shape> body = own.Where(s => s.solid).ToList();
             List<Shape> others = shapes.Where(s => s.solid && s.rb != rb && !Related(rb, s.c)).ToList();
@@ -324,12 +318,11 @@ namespace UnityEngine
             Vector3 point = (Vector3.Max(self.min, other.min) + Vector3.Min(self.max, other.max)) * 0.5f;
             return new Collision
             {
-                collider = other.c, rigidbody = other.rb, relativeVelocity = Velocity(other.rb) - Velocity(self.rb),
+                collider = other.c,
                 contacts = new[] { new ContactPoint { point = point, normal = n } }
             };
         }
-        static Vector3 Velocity(Rigidbody rb) { return rb == null || rb.isKinematic ? Vector3.zero : rb.stepVelocity; }
-        static Collision Parted(Collider other) { return new Collision { collider = other, rigidbody = other.destroyed ? null : other.attachedRigidbody, contacts = new ContactPoint[0] }; }
+        static Collision Parted(Collider other) { return new Collision { collider = other, contacts = new ContactPoint[0] }; }
 
         // Sends to the collider's object and, if elsewhere, its rigidbody's; only while it is live.
         static void Send(Collider c, string message, object arg)
