@@ -64,7 +64,8 @@ public static class Program
     }
 
     /// <summary>
-    /// Touches the screen where lemming N (in the level's list) is, for one frame.
+    /// Touches the screen where lemming N (in the level's list) is for one frame, and lifts the
+    /// finger in the next, so the following tap is again the first touch.
     /// </summary>
     public static bool Tap(int index)
     {
@@ -73,6 +74,7 @@ public static class Program
             return false;
         Lemming lemming = (Lemming)game.GetComponent<Game>().lemmings[index];
         Input.Tap(lemming.GetScreenPosition());
+        Engine.Frame(1f / 60f);
         Engine.Frame(1f / 60f);
         return true;
     }

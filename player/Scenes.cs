@@ -468,7 +468,9 @@ public static class Scenes
         GameObject gameObject = Box("Goal", x, y, 1, 1);
         gameObject.tag = "Goal";
         gameObject.GetComponent<BoxCollider>().isTrigger = true;
-        gameObject.AddComponent<Animator>().AddState("GoalClose");
+        Animator animator = gameObject.AddComponent<Animator>();
+        animator.AddState("GoalIdle");
+        animator.AddState("GoalClose");
         Goal goal = gameObject.AddComponent<Goal>();
         goal.lemmingsRequired = required;
         goal.textGoalCounter = Child("GoalCounter", gameObject.transform).AddComponent<TMPro.TextMeshPro>();

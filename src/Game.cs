@@ -563,6 +563,7 @@ public class Game : MonoBehaviour
             isPaused = false;
 
             global.hud.Resume();
+            global.menuManager.PopMenu();
         }
         else
         {
@@ -574,6 +575,7 @@ public class Game : MonoBehaviour
             isPaused = true;
 
             global.hud.Pause();
+            global.menuManager.PushMenu(global.menuPause);
 
             Time.timeScale = 0;
         }
@@ -592,5 +594,6 @@ public class Game : MonoBehaviour
         Time.timeScale = 1;
 
         global.hud.Resume();
+        global.menuManager.PopMenu();
     }
 }

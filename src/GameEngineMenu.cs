@@ -13,7 +13,8 @@ public class GameEngineMenu : MonoBehaviour
 
     internal int popedFrame = -1;
 
-    // True from the moment a manager shows or pushes the menu (also while its open is delayed).
+    // True from the moment a manager shows or pushes the menu (also while its open is delayed)
+    // until it is hidden (also while its close is delayed).
     public bool IsOpen { get; internal set; }
 
     // True during the frame in which the menu became the top menu again through a pop.

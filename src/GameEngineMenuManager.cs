@@ -87,7 +87,7 @@ public class GameEngineMenuManager : MonoBehaviour
         float end = Time.unscaledTime + delay;
         while (Time.unscaledTime < end)
             yield return null;
-        if (request == showRequest && menu.IsOpen)
+        if (request == showRequest && menus.Contains(menu))
             Open(menu);
     }
 
@@ -107,7 +107,6 @@ public class GameEngineMenuManager : MonoBehaviour
         CanvasGroup group = menu.GetComponent<CanvasGroup>();
         group.interactable = false;
         group.blocksRaycasts = false;
-        menu.IsOpen = false;
         if (menu.closeDelayTime > 0)
             StartCoroutine(CloseDelayed(menu));
         else
@@ -126,6 +125,7 @@ public class GameEngineMenuManager : MonoBehaviour
     {
         menu.GetComponent<CanvasGroup>().alpha = 0;
         menu.gameObject.SetActive(false);
+        menu.IsOpen = false;
         menu.OnMenuClosed();
     }
 }

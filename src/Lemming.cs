@@ -31,7 +31,6 @@ public class Lemming : MonoBehaviour
     private Bomb bomb;
     private bool walking = true;
     private bool exploding;
-    private float fuseLeft;
     private bool gone;
 
     void Awake()
@@ -43,12 +42,6 @@ public class Lemming : MonoBehaviour
     {
         if(gone)
             return;
-
-        if(exploding && (fuseLeft -= Time.deltaTime) <= 0)
-        {
-            DoExplode();
-            return;
-        }
 
         Bounds bounds = collider.bounds;
         isGrounded = Physics.Raycast(bounds.center, Vector3.down, out _, bounds.extents.y + 0.05f, ~(1 << (int)Defs.Layers.Lemming));
@@ -118,7 +111,8 @@ public class Lemming : MonoBehaviour
         }
         else if(!exploding)
         {
-            fuseLeft = fuseTime;
+            // Invoked like Game's delayed nuke effect, so both fall due in the same frame.
+            Invoke("DoExplode", fuseTime);
         }
 
         exploding = true;

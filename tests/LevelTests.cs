@@ -335,6 +335,8 @@ public class LevelTests
     {
         World.Launch("Level_2");
         World.RunUntil(() => G.lemmings.Count == 2, 5);
+        // A later press: the fuses and the effect's invoke must still fall due in one frame.
+        Engine.Run(3);
         Assert.True(World.Click("ButtonNuke"));
         Assert.All(new[] { "Blocker", "Bridge", "Speed" }, a => Assert.Equal(0, B(a).countLeft));
         Assert.Equal(0.3f, B("Bridge").GetComponent<Image>().color.a);
@@ -342,8 +344,9 @@ public class LevelTests
         Assert.All(G.lemmings.Cast<Lemming>(), l => Assert.True(l.IsExploding()));
         Engine.Run(4.8f);
         Assert.True(In(Cam, 2, "None"));
-        Assert.Equal(2, G.lemmings.Count);
-        World.RunUntil(() => In(Cam, 2, "Nuke"), 0.4f);
+        Assert.NotEmpty(G.lemmings);
+        World.RunUntil(() => G.lemmings.Count == 0, 0.4f);
+        Assert.True(In(Cam, 2, "Nuke"));
         Assert.Empty(Engine.exceptions);
     }
 
@@ -382,6 +385,7 @@ public class LevelTests
         World.Click("ButtonPause");
         Assert.Equal(0, Time.timeScale);
         Assert.True(In(World.Find<Animator>("Hud"), 0, "HudPause"));
+        Assert.NotNull(GameObject.Find("ButtonResume"));
         float left = G.timeLeft;
         Engine.Run(1);
         Assert.Equal(left, G.timeLeft);
@@ -390,12 +394,14 @@ public class LevelTests
         World.Click("ButtonPause");
         Assert.Equal(2, Time.timeScale);
         Assert.True(In(World.Find<Animator>("Hud"), 0, "HudResume"));
+        Assert.Null(GameObject.Find("ButtonResume"));
         G.global.menuPause.OnResumeClicked();
         Assert.Equal(2, Time.timeScale);
         World.Click("ButtonPause");
-        G.global.menuPause.OnResumeClicked();
+        Assert.True(World.Click("ButtonResume"));
         Assert.Equal(1, Time.timeScale);
         Assert.False(G.isPaused);
+        Assert.Null(GameObject.Find("ButtonResume"));
     }
 
     [Fact]

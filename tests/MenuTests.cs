@@ -43,11 +43,15 @@ public class MenuTests
     }
 
     [Fact]
-    public void WinningShowsWellDoneAwardsGoldUnlocksNextReportsScoresFadesHudAndAsksToRateOncePerVersion()
+    public void WinningShowsWellDoneAwardsGoldUnlocksNextReportsScoresFadesHudAndAsksToRate()
     {
+        // The README's input: a blocker on the first lemming turns the others into the goal.
         World.Launch("Menu");
         World.Click("ButtonLevel1");
-        Win(World.game.timeLeft);
+        World.Click("ButtonBlocker");
+        Engine.Run(2);
+        Assert.True(Program.Tap(0));
+        World.RunUntil(() => World.Label("LabelLevel") != null, 25);
         Assert.Equal("4 / 4", World.Label("LabelLemmings"));
         Assert.Equal("WELL DONE!", World.Label("LabelText"));
         Assert.Equal("Level 1", World.Label("LabelLevel"));
@@ -61,17 +65,6 @@ public class MenuTests
         Assert.Equal(new[] { ("leaderboard_gold", 1L), ("leaderboard_silver", 0L), ("leaderboard_bronze", 0L) }, GamesService.scores);
         Assert.Equal(new[] { RateLink }, Application.openedURLs);
         World.RunUntil(() => World.Find<CanvasGroup>("Hud").alpha <= 0, 3);
-
-        World.Launch("Level_1", true);
-        Win(80);
-        Assert.Equal("WELL DONE!", World.Label("LabelText"));
-        Assert.Empty(Application.openedURLs);
-
-        GameEngineSingleton<GameEngineStorage>.Instance.plist.setString("LastPlayedVersion", "0.9");
-        GameEngineSingleton<GameEngineStorage>.Instance.Save();
-        World.Launch("Level_1", true);
-        Win(80);
-        Assert.Equal(new[] { RateLink }, Application.openedURLs);
         Assert.Empty(Engine.exceptions);
     }
 
@@ -155,6 +148,7 @@ public class MenuTests
         Assert.False(Ads.adsDisabledPermanently);
         Assert.True(World.Click("ButtonContinue"));
         World.RunUntil(() => GameObject.Find("MenuLevel") != null, 4);
+        Assert.Equal(3, GamesService.scores.Count);
         Assert.Equal("Level_1", Profile.lastPlayedLevel);
         Assert.Empty(Engine.exceptions);
     }

@@ -12,9 +12,6 @@ public class ServiceTests
 {
     const string AppConfig = "appconfig_v1.android.plist", PatchFile = "patch_v1.plist";
 
-    // Starts the local bucket, so that no download leaves this machine.
-    public ServiceTests() { Bucket.Serve("none", ""); }
-
     class PatchReceiver : MonoBehaviour { public int applied; void ApplyPatch() { applied++; } }
 
     static GameEngineBuildConfiguration Config { get { return GameEngineBuildSettings.getPrefab().GetActiveConfiguration(); } }
@@ -184,6 +181,10 @@ public class ServiceTests
         Assert.Equal("Level_1", Events.events.Last().data["Name"]);
         EventHitBuilder hit = Hits.Last();
         Assert.Equal(("Level", "Start", "Level_1", 3L), (hit.GetEventCategory(), hit.GetEventAction(), hit.GetEventLabel(), hit.GetEventValue()));
+
+        Engine.LoadScene("Level_1");
+        Engine.Frame(1f / 60f);
+        Assert.Contains(Hits, h => h.GetEventCategory() == "Play");
     }
 
     [Fact]
@@ -228,7 +229,9 @@ public class ServiceTests
         Assert.True(iap.PurchaseProduct(0));
         Assert.Equal(("remove_ads", (string)null), (failed, bought));
         Assert.Contains(Events.events, e => e.name == "Purchase Failed");
+        iap.ConsumeProduct("remove_ads");
         Assert.False(GameEngineAds.Instance.adsDisabledPermanently);
+        Assert.Equal(0, iap.GetProductPurchaseCount("remove_ads", null));
 
         GoogleIAB.SetNextPurchaseResponse(0);
         Assert.True(iap.PurchaseProduct("remove_ads"));

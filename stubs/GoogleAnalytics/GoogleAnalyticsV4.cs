@@ -6,6 +6,9 @@ public class GoogleAnalyticsV4 : UnityEngine.MonoBehaviour
     public string bundleVersion, androidTrackingCode, IOSTrackingCode, otherTrackingCode, productName, bundleIdentifier;
     [System.NonSerialized] public List<EventHitBuilder> hits = new List<EventHitBuilder>();
 
+    // The tracker lives across scene loads.
+    void Awake() => DontDestroyOnLoad(gameObject);
+
     public void LogEvent(EventHitBuilder builder) => hits.Add(builder);
 }
 

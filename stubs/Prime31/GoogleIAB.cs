@@ -24,6 +24,7 @@ namespace Prime31
             "Item unavailable", "Developer error", "Error", "Item already owned", "Item not owned" };
         static int? nextPurchaseResponse;
         static int orderCounter;
+        static Dictionary<string, GooglePurchase> owned = new Dictionary<string, GooglePurchase>();
         public static bool autoVerifySignatures { get; private set; } = true;
 
         // Test hook: the answer to the next purchaseProduct only (0 = success, else Google's response code).
@@ -35,6 +36,7 @@ namespace Prime31
             nextPurchaseResponse = null;
             autoVerifySignatures = true;
             orderCounter = 0;
+            owned.Clear();
             GoogleIABManager.ClearSubscribers();
         }
 
@@ -52,11 +54,16 @@ namespace Prime31
         {
             int code = nextPurchaseResponse ?? 1;
             nextPurchaseResponse = null;
-            if (code == 0) GoogleIABManager.purchaseSucceeded(MakePurchase(sku));
+            if (code == 0) GoogleIABManager.purchaseSucceeded(owned[sku] = MakePurchase(sku));
             else GoogleIABManager.purchaseFailed(code > 0 && code < responseMessages.Length ? responseMessages[code] : "Unknown error", code);
         }
 
-        public static void consumeProduct(string sku) => GoogleIABManager.consumePurchaseSucceeded(MakePurchase(sku));
+        // Only what a successful purchase gave, and not yet consumed, can be consumed.
+        public static void consumeProduct(string sku)
+        {
+            if (owned.Remove(sku, out GooglePurchase purchase)) GoogleIABManager.consumePurchaseSucceeded(purchase);
+            else GoogleIABManager.consumePurchaseFailed(responseMessages[8]);
+        }
 
         static GooglePurchase MakePurchase(string sku)
         {
@@ -85,6 +92,7 @@ namespace Prime31
         internal static void purchaseSucceeded(GooglePurchase p) => purchaseSucceededEvent?.Invoke(p);
         internal static void purchaseFailed(string error, int response) => purchaseFailedEvent?.Invoke(error, response);
         internal static void consumePurchaseSucceeded(GooglePurchase p) => consumePurchaseSucceededEvent?.Invoke(p);
+        internal static void consumePurchaseFailed(string error) => consumePurchaseFailedEvent?.Invoke(error);
 
         internal static void ClearSubscribers()
         {

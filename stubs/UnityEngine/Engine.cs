@@ -392,8 +392,14 @@ namespace UnityEngine
 
         /// Settings the host may change: whether this runs as the editor, and where data is kept.
         public static bool isEditor { get; set; }
-        public static string persistentDataPath { get; set; } = Environment.GetEnvironmentVariable("PERSISTENT_DATA_PATH")
+        static string dataPath = Environment.GetEnvironmentVariable("PERSISTENT_DATA_PATH")
             ?? System.IO.Path.Combine(System.IO.Path.GetTempPath(), "game-persistent-data");
+        /// Like Unity's, the folder exists once the game asks for it.
+        public static string persistentDataPath
+        {
+            get { System.IO.Directory.CreateDirectory(dataPath); return dataPath; }
+            set { dataPath = value; }
+        }
         public static string bundleIdentifier { get; set; } = "com.company.game";
         public static bool isPlaying { get { return true; } }
         public static int targetFrameRate = -1;
