@@ -1,5 +1,4 @@
 using UnityEngine;
-using System.Collections.Generic;
 
 /// <summary>
 /// The engine's root singleton: the active build configuration, the current location, screen
@@ -86,7 +85,6 @@ public class GameEngine : GameEngineConfiguration<GameEngine>
 
         plist.setBool("AskedToRateApp", true);
         GameEngineSingleton<GameEngineStorage>.Instance.Save();
-        GameEngineSingleton<GameEngineAnalytics>.Instance.LogEvent("Rate App", new Dictionary<string, object>() { { "Version", buildConfiguration.gameVersion } });
         Application.OpenURL(MakeAffiliateLink(buildConfiguration.appStoreURL));
     }
 

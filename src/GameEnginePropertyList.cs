@@ -60,46 +60,56 @@ public class GameEnginePropertyList
 
     static object FromNS(NSObject o)
     {
-        switch (o)
+        NSDictionary dict = o as NSDictionary;
+        if (dict != null)
         {
-            case NSDictionary dict:
-                GameEnginePropertyList list = new GameEnginePropertyList();
-                foreach (KeyValuePair<string, NSObject> pair in dict) list.values[pair.Key] = FromNS(pair.Value);
-                return list;
-            case NSArray array:
-                ArrayList items = new ArrayList();
-                foreach (NSObject item in array) items.Add(FromNS(item));
-                return items;
-            case NSNumber n:
-                if (n.isBoolean()) return n.ToBool();
-                if (n.isReal()) return n.ToDouble();
-                long l = n.ToLong();
-                return l >= int.MinValue && l <= int.MaxValue ? (object)(int)l : l;
-            case NSString s: return s.Content;
-            case NSDate d: return d.Date.Kind == DateTimeKind.Local ? d.Date : DateTime.SpecifyKind(d.Date, DateTimeKind.Utc).ToLocalTime();
-            case NSData data: return data.Bytes;
-            case null: return null;
-            default: return o.ToObject();
+            GameEnginePropertyList list = new GameEnginePropertyList();
+            foreach (KeyValuePair<string, NSObject> pair in dict) list.values[pair.Key] = FromNS(pair.Value);
+            return list;
         }
+        NSArray array = o as NSArray;
+        if (array != null)
+        {
+            ArrayList items = new ArrayList();
+            foreach (NSObject item in array) items.Add(FromNS(item));
+            return items;
+        }
+        NSNumber n = o as NSNumber;
+        if (n != null)
+        {
+            if (n.isBoolean()) return n.ToBool();
+            if (n.isReal()) return n.ToDouble();
+            long l = n.ToLong();
+            return l >= int.MinValue && l <= int.MaxValue ? (object)(int)l : l;
+        }
+        NSDate d = o as NSDate;
+        if (d != null)
+            return d.Date.Kind == DateTimeKind.Local ? d.Date : DateTime.SpecifyKind(d.Date, DateTimeKind.Utc).ToLocalTime();
+        if (o is NSString) return ((NSString)o).Content;
+        if (o is NSData) return ((NSData)o).Bytes;
+        return o == null ? null : o.ToObject();
     }
 
     static NSObject ToNS(object v)
     {
-        switch (v)
+        GameEnginePropertyList list = v as GameEnginePropertyList;
+        if (list != null)
         {
-            case GameEnginePropertyList list:
-                NSDictionary dict = new NSDictionary();
-                foreach (KeyValuePair<string, object> pair in list.values)
-                    if (pair.Value != null) dict.Add(pair.Key, ToNS(pair.Value));
-                return dict;
-            case byte[] bytes: return new NSData(bytes);
-            case ArrayList items:
-                NSArray array = new NSArray(items.Count);
-                foreach (object item in items) array.Add(ToNS(item));
-                return array;
-            case DateTime date: return new NSDate(date.ToUniversalTime());
-            default: return NSObject.Wrap(v);
+            NSDictionary dict = new NSDictionary();
+            foreach (KeyValuePair<string, object> pair in list.values)
+                if (pair.Value != null) dict.Add(pair.Key, ToNS(pair.Value));
+            return dict;
         }
+        ArrayList items = v as ArrayList;
+        if (items != null)
+        {
+            NSArray array = new NSArray(items.Count);
+            foreach (object item in items) array.Add(ToNS(item));
+            return array;
+        }
+        if (v is byte[]) return new NSData((byte[])v);
+        if (v is DateTime) return new NSDate(((DateTime)v).ToUniversalTime());
+        return NSObject.Wrap(v);
     }
 
     // Returns the dictionary holding the last key of path (creating missing ones if asked), or null.

@@ -6,14 +6,10 @@ using UnityEngine.UI;
 /// </summary>
 public class GameEngineScrollIndicators : MonoBehaviour
 {
-    public int page;
-    public int pages;
     public float inactiveAlpha = 0.3f;
 
     public void SetPage(int page, int pages)
     {
-        this.page = page;
-        this.pages = pages;
         int index = 0;
         foreach (Transform child in transform)
         {

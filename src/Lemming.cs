@@ -1,8 +1,10 @@
 using UnityEngine;
 
-// A lemming: walks in its direction while grounded, turns at walls and blockers, and carries out
-// the ability the player gives it. Blocker, Rush and a lit fuse last; Jump and Bomb return it to
-// Walker on landing and after the throw; a bridge is laid at once and it stays a Walker.
+/// <summary>
+/// A lemming: walks in its direction while grounded, turns at walls and blockers, and carries out
+/// the ability the player gives it. Blocker, Rush and a lit fuse last; Jump and Bomb return it to
+/// Walker on landing and after the throw; a bridge is laid at once and it stays a Walker.
+/// </summary>
 public class Lemming : MonoBehaviour
 {
     public Ability ability = Ability.Walker;
@@ -44,7 +46,8 @@ public class Lemming : MonoBehaviour
             return;
 
         Bounds bounds = collider.bounds;
-        isGrounded = Physics.Raycast(bounds.center, Vector3.down, out _, bounds.extents.y + 0.05f, ~(1 << (int)Defs.Layers.Lemming));
+        RaycastHit hit;
+        isGrounded = Physics.Raycast(bounds.center, Vector3.down, out hit, bounds.extents.y + 0.05f, ~(1 << (int)Defs.Layers.Lemming));
 
         if(ability == Ability.Jump && isGrounded && body.velocity.y <= 0)
             ability = Ability.Walker;

@@ -56,12 +56,12 @@ public class PlayerProfile : GameEngineSingleton<PlayerProfile>
     }
 
     /// <summary>
-    /// Counts the medals of the levels Level_1 to Level_N, one for each scene.
+    /// Counts the medals of the levels Level_1 to Level_N: every scene but the first, the Menu.
     /// </summary>
     public void GetAllLevelStars(out int gold, out int silver, out int bronze, out int levelsWithStars)
     {
         gold = silver = bronze = levelsWithStars = 0;
-        for (int i = 1; i <= Application.levelCount; i++)
+        for (int i = 1; i < Application.levelCount; i++)
         {
             int stars = GetLevelStars("Level_" + i);
             if (stars == 1) gold++;

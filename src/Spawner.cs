@@ -1,7 +1,9 @@
 using UnityEngine;
 
-// Releases its lemmings from its position, the first after firstSpawnDelay and then one every
-// spawnInterval seconds of game time, and reports each to the game. A paused spawner waits.
+/// <summary>
+/// Releases its lemmings from its position, the first after firstSpawnDelay and then one every
+/// spawnInterval seconds of game time, and reports each to the game. A paused spawner waits.
+/// </summary>
 public class Spawner : MonoBehaviour
 {
     public int lemmingsToSpawn;

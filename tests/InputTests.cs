@@ -229,6 +229,13 @@ public class InputTests
         return snap;
     }
 
+    // The page the dots show (the opaque one among those shown) and how many are shown.
+    static (int page, int pages) Dots(GameEngineScrollIndicators dots)
+    {
+        var shown = dots.transform.Cast<Transform>().Where(t => t.gameObject.activeSelf).ToList();
+        return (shown.FindIndex(t => t.GetComponent<Image>().color.a == 1f), shown.Count);
+    }
+
     [Fact]
     public void SnapScrollViewPagesItsActiveChildrenAndScrollsToThem()
     {
@@ -237,21 +244,21 @@ public class InputTests
         var content = snap.content;
         content.GetChild(1).gameObject.SetActive(false);
         Frame();
-        Assert.Equal((0, 5), (dots.page, dots.pages));
+        Assert.Equal((0, 5), Dots(dots));
         string shown = null;
         snap.onPageChange += (page, node) => shown = node.name;
         snap.ScrollTo(9, true);
-        Assert.Equal((4, -1200f), (dots.page, content.localPosition.x));
+        Assert.Equal((4, -1200f), (Dots(dots).page, content.localPosition.x));
         snap.ScrollPrev();
         Engine.Run(1);
-        Assert.Equal((3, 3, "Item4", -900f), (snap.selectedPage, dots.page, shown, content.localPosition.x));
+        Assert.Equal((3, 3, "Item4", -900f), (snap.selectedPage, Dots(dots).page, shown, content.localPosition.x));
         content.GetChild(2).gameObject.SetActive(false);
         Frame();
-        Assert.Equal((3, 4), (dots.page, dots.pages));
+        Assert.Equal((3, 4), Dots(dots));
 
         snap = SnapView(false, 4, 1, out dots);
         snap.ScrollTo(1, true);
-        Assert.Equal(2, dots.page);
+        Assert.Equal(2, Dots(dots).page);
         Assert.Empty(Engine.exceptions);
     }
 
@@ -275,9 +282,9 @@ public class InputTests
         World.Launch();
         var snap = SnapView(true, 6, 2, out var dots);
         Drag(snap, -200, 30);
-        Assert.Equal((1, 1, -150f), (snap.selectedPage, dots.page, snap.content.localPosition.x));
+        Assert.Equal((1, 1, -150f), (snap.selectedPage, Dots(dots).page, snap.content.localPosition.x));
         Drag(snap, -40, 3);
-        Assert.Equal((3, 3, -450f), (snap.selectedPage, dots.page, snap.content.localPosition.x));
+        Assert.Equal((3, 3, -450f), (snap.selectedPage, Dots(dots).page, snap.content.localPosition.x));
         Drag(snap, -40, 3);
         Assert.Equal((4, -600f), (snap.selectedPage, snap.content.localPosition.x));
         Drag(snap, 40, 3);
@@ -356,7 +363,7 @@ public class InputTests
     }
 
     [Fact]
-    public void DebugSupportLimitsTheEditorFrameRateAndQualityFollowsTheSettings()
+    public void DebugSupportSetsItsFrameRateLimitWithoutVSyncAndQualityFollowsTheSettings()
     {
         World.Launch();
         (Application.targetFrameRate, QualitySettings.vSyncCount) = (-1, 1);

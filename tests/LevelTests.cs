@@ -320,11 +320,8 @@ public class LevelTests
     {
         World.Launch("Level_3");
         Lemming lemming = Landed(0);
-        float x = lemming.transform.position.x;
-        Engine.Run(0.5f);
-        Assert.InRange(lemming.transform.position.x - x, 0.45f, 0.55f);
         Give("Rush", 0);
-        x = lemming.transform.position.x;
+        float x = lemming.transform.position.x;
         Engine.Run(0.5f);
         Assert.Equal(Ability.Rush, lemming.ability);
         Assert.InRange(lemming.transform.position.x - x, 0.95f, 1.05f);

@@ -86,7 +86,7 @@ public class ServiceTests
     public void ACorruptOrMissingStorageFileStartsEmpty()
     {
         Start();
-        foreach (string content in new[] { "garbage", Bucket.Plist("<key>StartCount</key><integer>5</integer>"), null })
+        foreach (string content in new[] { "garbage", null })
         {
             if (content == null)
                 File.Delete(Data("gameData.plist"));

@@ -14,7 +14,7 @@ namespace Prime31
 
     public class GoogleSkuInfo
     {
-        public string productId, title, price, priceCurrencyCode, description;
+        public string productId, title, price, priceCurrencyCode;
         public long priceAmountMicros;
     }
 
@@ -25,7 +25,6 @@ namespace Prime31
         static int? nextPurchaseResponse;
         static int orderCounter;
         static Dictionary<string, GooglePurchase> owned = new Dictionary<string, GooglePurchase>();
-        public static bool autoVerifySignatures { get; private set; } = true;
 
         // Test hook: the answer to the next purchaseProduct only (0 = success, else Google's response code).
         public static void SetNextPurchaseResponse(int responseCode) => nextPurchaseResponse = responseCode;
@@ -34,7 +33,6 @@ namespace Prime31
         public static void Reset()
         {
             nextPurchaseResponse = null;
-            autoVerifySignatures = true;
             orderCounter = 0;
             owned.Clear();
             GoogleIABManager.ClearSubscribers();
@@ -42,11 +40,11 @@ namespace Prime31
 
         public static void init(string publicKey) => GoogleIABManager.billingSupported();
 
-        public static void setAutoVerifySignatures(bool shouldVerify) => autoVerifySignatures = shouldVerify;
+        public static void setAutoVerifySignatures(bool shouldVerify) { }
 
         public static void queryInventory(string[] skus)
         {
-            var infos = (skus ?? new string[0]).Select(s => new GoogleSkuInfo { productId = s, title = s, price = "", priceCurrencyCode = "", description = "" }).ToList();
+            var infos = (skus ?? new string[0]).Select(s => new GoogleSkuInfo { productId = s, title = s, price = "", priceCurrencyCode = "" }).ToList();
             GoogleIABManager.queryInventorySucceeded(new List<GooglePurchase>(), infos);
         }
 

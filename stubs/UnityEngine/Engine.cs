@@ -423,7 +423,6 @@ namespace UnityEngine
         public static void Log(object message) { if (echo) Console.WriteLine(message); }
         public static void LogWarning(object message) { if (echo) Console.WriteLine("Warning: " + message); }
         public static void LogError(object message) { errors.Add("" + message); if (echo) Console.WriteLine("Error: " + message); }
-        public static void LogException(Exception e) { Engine.Report(e); }
     }
 
     public enum ScreenOrientation { Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, AutoRotation, Landscape = LandscapeLeft }
@@ -441,7 +440,6 @@ namespace UnityEngine
     {
         public int fingerId;
         public Vector2 position;
-        public Vector2 deltaPosition;
         public TouchPhase phase;
         public int tapCount;
     }
@@ -462,7 +460,6 @@ namespace UnityEngine
         /// A finger touching the screen at position for the next frame, lifted in the one after.
         public static void Tap(Vector2 position) { touchList.Add(new Touch { fingerId = touchList.Count, position = position, phase = TouchPhase.Began, tapCount = 1 }); }
 
-        public static void SetMouseButton(int button, bool pressed) { Set(1000 + button, pressed); }
         public static void SetKey(KeyCode key, bool pressed) { Set((int)key, pressed); }
         static void Set(int id, bool pressed) { buttons[id] = new KeyValuePair<bool, int>(pressed, Time.frameCount + 1); }
 
@@ -472,9 +469,7 @@ namespace UnityEngine
         public static bool GetMouseButton(int button) { return Held(1000 + button); }
         public static bool GetMouseButtonDown(int button) { return Changed(1000 + button, true); }
         public static bool GetMouseButtonUp(int button) { return Changed(1000 + button, false); }
-        public static bool GetKey(KeyCode key) { return Held((int)key); }
         public static bool GetKeyDown(KeyCode key) { return Changed((int)key, true); }
-        public static bool GetKeyUp(KeyCode key) { return Changed((int)key, false); }
 
         internal static void EndFrame()
         {

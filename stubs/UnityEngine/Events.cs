@@ -12,8 +12,6 @@ namespace UnityEngine.Events
         internal List<UnityAction> listeners = new List<UnityAction>();
 
         public void AddListener(UnityAction call) { listeners.Add(call); }
-        public void RemoveListener(UnityAction call) { listeners.RemoveAll(l => l == call); }
-        public void RemoveAllListeners() { listeners.Clear(); }
         public void Invoke() { foreach (UnityAction call in listeners.ToArray()) call(); }
 
         // A copy whose listeners are bound to the mapped targets (Instantiate's copy of each).

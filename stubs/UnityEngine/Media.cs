@@ -32,8 +32,6 @@ namespace UnityEngine
 
         public Color[] GetPixels() { return (Color[])pixels.Clone(); }
         public void SetPixels(Color[] colors) { Array.Copy(colors, pixels, pixels.Length); }
-        public Color GetPixel(int x, int y) { return pixels[y * width + x]; }
-        public void SetPixel(int x, int y, Color color) { pixels[y * width + x] = color; }
         public bool Resize(int width, int height)
         {
             this.width = width;
@@ -138,7 +136,6 @@ namespace UnityEngine
         public AudioClip clip;
         public float volume = 1f;
         public bool loop;
-        public bool playOnAwake = true;
         public List<AudioClip> oneShots = new List<AudioClip>();
         public static List<AudioClip> clipsPlayedAtPoint = new List<AudioClip>();
         float playStart = -1f;
@@ -176,7 +173,6 @@ namespace UnityEngine
         public string url { get; private set; }
         public string error { get; private set; }
         public byte[] bytes { get; private set; }
-        public bool isDone { get { return done; } }
         public string text { get { return Encoding.UTF8.GetString(bytes); } }
         public Texture2D texture { get { Texture2D t = new Texture2D(2, 2); t.LoadImage(bytes); return t; } }
         public override bool keepWaiting { get { return !done; } }

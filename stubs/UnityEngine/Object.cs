@@ -106,7 +106,6 @@ namespace UnityEngine
                 return true;
             }
         }
-        public bool CompareTag(string t) { return tag == t; }
 
         public void SetActive(bool value)
         {

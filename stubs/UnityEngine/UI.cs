@@ -52,13 +52,11 @@ namespace UnityEngine.UI
     public struct Navigation
     {
         public enum Mode { None, Horizontal, Vertical, Automatic, Explicit }
-        public Mode mode;
     }
 
     public class Selectable : MonoBehaviour
     {
         public bool interactable = true;
-        public Navigation navigation = new Navigation { mode = Navigation.Mode.Automatic };
 
         // Interactable unless a CanvasGroup here or above forbids it; a group ignoring its
         // parents ends the walk up.
