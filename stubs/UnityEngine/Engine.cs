@@ -60,7 +60,6 @@ namespace UnityEngine
             foreach (GameObject g in objects.ToArray())
                 if (g.transform.parentValue == null && !g.persistent && !g.destroyed) DestroyNow(g);
             Application.loadedLevelName = name;
-            Application.loadedLevel = index;
             Build(scenes[index].Value);
             foreach (GameObject g in objects.ToArray())
                 if (g.persistent && !g.destroyed) g.SendMessage("OnLevelWasLoaded", index, SendMessageOptions.DontRequireReceiver);
@@ -386,7 +385,6 @@ namespace UnityEngine
     public static class Application
     {
         public static string loadedLevelName { get; internal set; } = string.Empty;
-        public static int loadedLevel { get; internal set; }
         public static int levelCount { get { return Engine.sceneCount; } }
         public static void LoadLevel(string name) { Engine.RequestScene(name); }
 
@@ -438,10 +436,8 @@ namespace UnityEngine
 
     public struct Touch
     {
-        public int fingerId;
         public Vector2 position;
         public TouchPhase phase;
-        public int tapCount;
     }
 
     public enum KeyCode { None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32, LeftArrow = 276, RightArrow = 275, UpArrow = 273, DownArrow = 274 }
@@ -458,7 +454,7 @@ namespace UnityEngine
         public static Touch GetTouch(int index) { return touchList[index]; }
 
         /// A finger touching the screen at position for the next frame, lifted in the one after.
-        public static void Tap(Vector2 position) { touchList.Add(new Touch { fingerId = touchList.Count, position = position, phase = TouchPhase.Began, tapCount = 1 }); }
+        public static void Tap(Vector2 position) { touchList.Add(new Touch { position = position, phase = TouchPhase.Began }); }
 
         public static void SetKey(KeyCode key, bool pressed) { Set((int)key, pressed); }
         static void Set(int id, bool pressed) { buttons[id] = new KeyValuePair<bool, int>(pressed, Time.frameCount + 1); }
