@@ -200,6 +200,7 @@ public class
     {
         configurationName = from.configurationName;
         buildTarget = from.buildTarget;
+        buildDefines = from.buildDefines;
         appName = from.appName;
         appDisplayName = from.appDisplayName;
         appStoreID = from.appStoreID;
@@ -210,6 +211,9 @@ public class
         appConfigBucket = from.appConfigBucket;
         appConfigVersion = from.appConfigVersion;
         googleAnalyticsTrackingID = from.googleAnalyticsTrackingID;
+        inAppProducts = from.inAppProducts;
+        leaderboards = from.leaderboards;
+        achievements = from.achievements;
 
         // Features
         moreGamesSupported = from.moreGamesSupported;
@@ -222,7 +226,19 @@ public class
         ratingSupported = from.ratingSupported;
         leaderboardsSupported = from.leaderboardsSupported;
         achievementsSupported = from.achievementsSupported;
+        isShareSupported = from.isShareSupported;
+        audioSettingSupported = from.audioSettingSupported;
+        everyplayRecordingSupported = from.everyplayRecordingSupported;
         bundleVersionCode = from.bundleVersionCode;
         unityID = from.unityID;
+
+        // Platform settings
+        android_googlePlayServicesId = from.android_googlePlayServicesId;
+        macos_appStoreCategory = from.macos_appStoreCategory;
+        macos_signApplication = from.macos_signApplication;
+        xboxone_titleId = from.xboxone_titleId;
+        xboxone_scId = from.xboxone_scId;
+        xboxone_sandboxId = from.xboxone_sandboxId;
+        xboxone_presenceId = from.xboxone_presenceId;
     }
 }

@@ -26,6 +26,22 @@ public class GameEngineDevice : GameEngineSingleton<GameEngineDevice>
 			platform = Platform.Amazon;
 			platformName = "amazon";
 			platformReadableName = "Amazon";
+		} else if (GameEngine.buildConfiguration.buildTarget == GameEngineBuildConfiguration.ZendatorBuildTarget.iOS) {
+			platform = Platform.iOS;
+			platformName = "ios";
+			platformReadableName = "iOS";
+		} else if (GameEngine.buildConfiguration.buildTarget == GameEngineBuildConfiguration.ZendatorBuildTarget.MacOS) {
+			platform = Platform.MacOS;
+			platformName = "macos";
+			platformReadableName = "MacOS";
+		} else if (GameEngine.buildConfiguration.buildTarget == GameEngineBuildConfiguration.ZendatorBuildTarget.Windows10) {
+			platform = Platform.WSA;
+			platformName = "windows";
+			platformReadableName = "Windows";
+		} else if (GameEngine.buildConfiguration.buildTarget == GameEngineBuildConfiguration.ZendatorBuildTarget.XboxOne) {
+			platform = Platform.XboxOne;
+			platformName = "xboxone";
+			platformReadableName = "XboxOne";
 		} else if (IsAndroidTV()) {
 			platform = Platform.Android;
 			platformName = "androidtv";

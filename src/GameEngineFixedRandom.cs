@@ -76,7 +76,7 @@ public class GameEngineFixedRandom
 	// probability 0-100%
 	public bool RandomBool(int chance)
 	{
-		var rand = Random(0, 100);
+		var rand = Random(0, 99);
 
 		return (rand < chance);
 	}

@@ -38,6 +38,8 @@ public class GameEngineInput : GameEngineSingleton<GameEngineInput> {
 		if (!rewiredInitialized) {
 			playersCount = ReInput.players.playerCount;
 			players = new Rewired.Player[playersCount];
+			ReInput.ControllerConnectedEvent -= OnControllerConnected;
+			ReInput.ControllerDisconnectedEvent -= OnControllerDisconnected;
 			ReInput.ControllerConnectedEvent += OnControllerConnected;
 			ReInput.ControllerDisconnectedEvent += OnControllerDisconnected;
 			rewiredInitialized = true;
@@ -378,6 +380,6 @@ public class GameEngineInput : GameEngineSingleton<GameEngineInput> {
 	public void EnableLayoutForJoystick(int categoryId, int layoutId, bool enable, int playerId = 0) {
 		if (!RewiredIsReady())
 			return;
-		players[playerId].controllers.maps.SetMapsEnabled(enable, ControllerType.Joystick, 0, layoutId);
+		players[playerId].controllers.maps.SetMapsEnabled(enable, ControllerType.Joystick, categoryId, layoutId);
 	}
 }

@@ -18,7 +18,7 @@ public class GameEngineInterstitialCanvas : MonoBehaviour {
 	public void OnClick() {
 		GameEngineSingleton<GameEngineInput>.Instance.selectedGameObject = lastSelectedGameObject;
 		if (GameEngineMenuManager.globalMenuManager() != null && GameEngineMenuManager.globalMenuManager().CurrentMenu != null && GameEngineMenuManager.globalMenuManager().CurrentMenu.GetComponent<CanvasGroup>() != null)
-			GameEngineMenuManager.globalMenuManager().CurrentMenu.GetComponent<CanvasGroup>().interactable = true;
+			GameEngineMenuManager.globalMenuManager().CurrentMenu.GetComponent<CanvasGroup>().interactable = wasInteractable;
 
 		AudioListener.volume = 1;
 		GameEngineSingleton<GameEngineAds>.Instance.lastInterstitialAd = System.DateTime.Now;

@@ -139,7 +139,7 @@ public class GameEngineNewsfeedMenu : MonoBehaviour {
         time += Time.unscaledDeltaTime;
         if (time > timeCloseButtonDelay) {
             buttonCloseButton.interactable = true;
-            canvasGroupCloseButton.alpha = 1.0f - (timeCloseButtonDelay + timeCloseButtonFadeIn - time);
+            canvasGroupCloseButton.alpha = (time - timeCloseButtonDelay) / timeCloseButtonFadeIn;
             if (canvasGroupCloseButton.alpha > 1.0f) canvasGroupCloseButton.alpha = 1.0f;
         }
     }

@@ -187,7 +187,7 @@ public class GameEngineSnapScrollView : MonoBehaviour, IBeginDragHandler, IDragH
                 // anchors are measured from these two ends.
                 scrollRect.verticalNormalizedPosition=0;
                 scrollRect.horizontalNormalizedPosition=0;
-                contentMaxPosition    = contentRectTransform.localPosition.x/itemsPerPage;
+                contentMaxPosition    = contentRectTransform.localPosition.x;
                 scrollRect.horizontalNormalizedPosition=1;
                 contentMinPosition    = contentRectTransform.localPosition.x;
             }
@@ -195,7 +195,7 @@ public class GameEngineSnapScrollView : MonoBehaviour, IBeginDragHandler, IDragH
             {
                 scrollRect.verticalNormalizedPosition=0;
                 scrollRect.horizontalNormalizedPosition=0;
-                contentMaxPosition    = contentRectTransform.localPosition.y/itemsPerPage;
+                contentMaxPosition    = contentRectTransform.localPosition.y;
                 scrollRect.verticalNormalizedPosition=1;
                 contentMinPosition    = contentRectTransform.localPosition.y;
             }
@@ -231,7 +231,7 @@ public class GameEngineSnapScrollView : MonoBehaviour, IBeginDragHandler, IDragH
             ScrollToIntern(selectedPage, true);
 
             if (scrollIndicators != null)
-                scrollIndicators.SetPage(selectedPage, pages);
+                scrollIndicators.SetPage(horizontal ? selectedPage : pages - selectedPage - 1, pages);
         }
     }
 
@@ -241,9 +241,9 @@ public class GameEngineSnapScrollView : MonoBehaviour, IBeginDragHandler, IDragH
 
         int firstPageInView, lastPageInView;
 
-        // The item index comes from the anchored x divided by the item size, both truncated to
-        // integers.
-        int nodePage = (int)rt.anchoredPosition.x / (int)itemSize;
+        // The item index comes from the anchored position along the scroll axis (downwards when
+        // vertical) divided by the item size, both truncated to integers.
+        int nodePage = (int)(horizontal ? rt.anchoredPosition.x : -rt.anchoredPosition.y) / (int)itemSize;
 
         // These are the pages that show the node. With 3 visible and the node at 5, pages 3 to 5
         // show it.
@@ -328,7 +328,7 @@ public class GameEngineSnapScrollView : MonoBehaviour, IBeginDragHandler, IDragH
 
     public void ScrollToNode(Transform node, bool immediate = false)
     {
-        // p counts every child, inactive ones too.
+        // p counts only active children, as pages do.
         int p = 0;
 
         foreach (Transform ct in contentRectTransform)
@@ -338,7 +338,8 @@ public class GameEngineSnapScrollView : MonoBehaviour, IBeginDragHandler, IDragH
                 ScrollTo(p, immediate);
                 return;
             }
-            p++;
+            if (ct.gameObject.activeSelf)
+                p++;
         }
     }
 
@@ -486,8 +487,7 @@ public class GameEngineSnapScrollView : MonoBehaviour, IBeginDragHandler, IDragH
         {
             int nextPage = selectedPage + 1;
 
-            // nextPage is used as a raw child index, inactive children included.
-            Transform child=nextPage < contentRectTransform.childCount ? contentRectTransform.GetChild(nextPage) : null;
+            Transform child=GetActiveChild(nextPage);
             if(child!=null)
             {
                 // select child

@@ -264,6 +264,12 @@ public class GameEngineStorage : GameEngineSingleton<GameEngineStorage>
         {
             Save(true);
         }
+        else
+        {
+            // Time in the background is not played time.
+            this.lastPlayedSeconds=plist.getInt("PlayTimeSeconds",0);
+            this.startDate=DateTime.Now;
+        }
     }
     
     /// <summary>

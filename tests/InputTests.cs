@@ -52,6 +52,9 @@ public class InputTests
         GameEngineInput.onControllerConnected += () => connected++;
         GameEngineInput.onControllerDisconnected += () => disconnected++;
         Assert.False(input.IsControllerConnected());
+        Engine.LoadScene("Menu");
+        Frame();
+        Assert.False(input.IsControllerConnected());
         var pad = ReInput.ConnectJoystick("Pad", 1);
         Assert.Equal((1, true), (connected, input.IsControllerConnected()));
         pad.SetButton("Jump", true);
@@ -63,6 +66,10 @@ public class InputTests
         pad.SetButton("Jump", false);
         Frame();
         Assert.True(input.GetButtonUp("Jump", -1));
+        input.EnableLayoutForJoystick(1, 0, false, 1);
+        pad.SetButton("Jump", true);
+        Frame();
+        Assert.True(input.GetButtonDown("Jump", 1));
         ReInput.DisconnectJoystick(pad);
         Assert.Equal((1, false), (disconnected, input.IsControllerConnected()));
     }
@@ -255,10 +262,22 @@ public class InputTests
         content.GetChild(2).gameObject.SetActive(false);
         Frame();
         Assert.Equal((3, 4), Dots(dots));
+        snap.ScrollToNode(content.GetChild(4), true);
+        Assert.Equal(2, snap.selectedPage);
 
         snap = SnapView(false, 4, 1, out dots);
         snap.ScrollTo(1, true);
         Assert.Equal(2, Dots(dots).page);
+        ((RectTransform)snap.content.GetChild(3)).anchoredPosition = new Vector2(0, -1050);
+        snap.EnsureVisible(snap.content.GetChild(3));
+        Assert.Equal(3, snap.selectedPage);
+
+        snap = SnapView(false, 6, 2, out dots);
+        snap.itemsPerPage = 2;
+        snap.RebuildContent();
+        snap.ScrollTo(1);
+        Engine.Run(1);
+        Assert.Equal(0f, snap.content.localPosition.y);
         Assert.Empty(Engine.exceptions);
     }
 
@@ -336,6 +355,7 @@ public class InputTests
         Assert.All(Enumerable.Range(0, 200), _ => Assert.InRange(random.Random(0.5f, 1.5f), 0.5f, 1.5f));
         Assert.Equal((5, 9), (random.Random(5, 5), random.Random(9, 2)));
         Assert.All(Enumerable.Range(0, 2000), _ => Assert.False(random.RandomBool(0)));
+        Assert.All(Enumerable.Range(0, 2000), _ => Assert.True(random.RandomBool(100)));
     }
 
     [Fact]
@@ -360,6 +380,14 @@ public class InputTests
         Assert.Equal(("f", false, 2), (text.get(), flag.get(), number.get()));
         settings.activeConfigurationName = "iOS";
         Assert.Null(settings.GetActiveConfiguration());
+
+        World.Launch();
+        settings = GameEngineBuildSettings.getPrefab();
+        var ios = new GameEngineBuildConfiguration { configurationName = "iOS", buildTarget = GameEngineBuildConfiguration.ZendatorBuildTarget.iOS };
+        settings.configurations.Add(ios);
+        settings.activeConfigurationName = "iOS";
+        ios.Copy(new GameEngineBuildConfiguration { configurationName = "iOS", buildTarget = ios.buildTarget, leaderboards = new[] { "best" }, isShareSupported = true });
+        Assert.Equal((GameEngineDevice.Platform.iOS, "best", true), (GameEngineDevice.Instance.platform, GameEngine.buildConfiguration.leaderboards[0], GameEngine.buildConfiguration.isShareSupported));
     }
 
     [Fact]
