@@ -21,11 +21,11 @@ public class AbilityPanel : MonoBehaviour {
 	/// </summary>
 	public void LockAllButtonsExcept(AbilityButton button)
 	{
-		foreach (AbilityButton button2 in abilityButtons) {
-			if(button2!=button)
+		foreach (AbilityButton otherButton in abilityButtons) {
+			if(otherButton!=button)
 			{
-				button2.countLeft = 0;
-				button2.UpdateAppereance();
+				otherButton.countLeft = 0;
+				otherButton.UpdateAppereance();
 			}
 		}
 	}

@@ -59,21 +59,21 @@ public class Bomb : MonoBehaviour
 		Destroy (explosion, 5.0f);
 
 		// Blast uses centre-to-centre distance only, with no line of sight check.
-		GameObject[] goList1 = GameObject.FindGameObjectsWithTag ("Explodable");
-		foreach (GameObject go1 in goList1) {
-			float dist = Vector3.Distance(transform.position, go1.transform.position);
+		GameObject[] explodableObjects = GameObject.FindGameObjectsWithTag ("Explodable");
+		foreach (GameObject explodableObject in explodableObjects) {
+			float dist = Vector3.Distance(transform.position, explodableObject.transform.position);
 			if(dist<kBombAffectRadius) {
-				Explodable explodable = go1.GetComponent<Explodable>();
+				Explodable explodable = explodableObject.GetComponent<Explodable>();
 				if(explodable!=null)
 					explodable.DoExplode();
 			}
 		}
 		
-		GameObject[] goList2 = GameObject.FindGameObjectsWithTag ("Lemming");
-		foreach (GameObject go2 in goList2) {
-			float dist = Vector3.Distance(transform.position, go2.transform.position);
+		GameObject[] lemmingObjects = GameObject.FindGameObjectsWithTag ("Lemming");
+		foreach (GameObject lemmingObject in lemmingObjects) {
+			float dist = Vector3.Distance(transform.position, lemmingObject.transform.position);
 			if(dist<kBombAffectRadius) {
-				Lemming lemming = go2.GetComponent<Lemming>();
+				Lemming lemming = lemmingObject.GetComponent<Lemming>();
 				if(lemming!=null)
 					lemming.DoExplode();
 			}

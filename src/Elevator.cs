@@ -41,9 +41,9 @@ public class Elevator : MonoBehaviour
     {
         audioSourceElevator = GetComponent<AudioSource>();
 
-        BoxCollider colliderSize = GetComponent<BoxCollider>();
+        BoxCollider boxCollider = GetComponent<BoxCollider>();
         // Half extents come from the unscaled BoxCollider size, so the transform scale is ignored.
-        halfExtents = 0.5f * colliderSize.size;
+        halfExtents = 0.5f * boxCollider.size;
     }
     
     void Start ()

@@ -18,8 +18,8 @@ public class Explodable : MonoBehaviour
         exploded = true;
 
         Vector3 extraPosition = new Vector3(0, 1, 0);
-        GameObject gameObjectTemp = (GameObject) Instantiate(prefabExplosion, transform.position + extraPosition, Quaternion.identity);
-        Destroy(gameObjectTemp, 5f);
+        GameObject explosion = (GameObject) Instantiate(prefabExplosion, transform.position + extraPosition, Quaternion.identity);
+        Destroy(explosion, 5f);
         
         Destroy(gameObject);
     }

@@ -114,15 +114,15 @@ public class GameEngineNewsfeed : GameEngineSingleton<GameEngineNewsfeed> {
 	private void OnAppConfigDownloaded() {
         if (GameEngineAppConfig.Instance.appConfig == null) return;
 		feeds = new ArrayList();
-        GameEnginePropertyList newsfeedfPropertyList = GameEngineAppConfig.Instance.appConfig.GetValueForPath("Newsfeed") as GameEnginePropertyList;
-        if (newsfeedfPropertyList != null) {
-            if (newsfeedfPropertyList.getBool("Enabled")) {
-                showLocations = newsfeedfPropertyList.getString("ShowLocations", showLocations);
-                hideLocations = newsfeedfPropertyList.getString("HideLocations", hideLocations);
-                showEverySeconds = newsfeedfPropertyList.getInt("ShowEverySeconds", showEverySeconds);
+        GameEnginePropertyList newsfeedPropertyList = GameEngineAppConfig.Instance.appConfig.GetValueForPath("Newsfeed") as GameEnginePropertyList;
+        if (newsfeedPropertyList != null) {
+            if (newsfeedPropertyList.getBool("Enabled")) {
+                showLocations = newsfeedPropertyList.getString("ShowLocations", showLocations);
+                hideLocations = newsfeedPropertyList.getString("HideLocations", hideLocations);
+                showEverySeconds = newsfeedPropertyList.getInt("ShowEverySeconds", showEverySeconds);
 
-                showEverySecondsPaid = newsfeedfPropertyList.getInt("ShowEverySecondsPaid", showEverySeconds);
-                showEverySecondsNoAds = newsfeedfPropertyList.getInt("ShowEverySecondsNoAds", showEverySeconds);
+                showEverySecondsPaid = newsfeedPropertyList.getInt("ShowEverySecondsPaid", showEverySeconds);
+                showEverySecondsNoAds = newsfeedPropertyList.getInt("ShowEverySecondsNoAds", showEverySeconds);
 
                 // Read pacing config
                 GameEnginePropertyList pacingPropertyList = GameEngineAppConfig.Instance.appConfig.GetValueForPath("Newsfeed/Pacing") as GameEnginePropertyList;
@@ -130,7 +130,7 @@ public class GameEngineNewsfeed : GameEngineSingleton<GameEngineNewsfeed> {
                     pacingFirstInterstitialAfterMinutes = pacingPropertyList.getInt("FirstNewsfeedAfterMinutes", 0);
                 }
 
-                System.Collections.ArrayList feedsPropertyList = newsfeedfPropertyList.GetValueForPath("Feeds") as System.Collections.ArrayList;
+                System.Collections.ArrayList feedsPropertyList = newsfeedPropertyList.GetValueForPath("Feeds") as System.Collections.ArrayList;
                 foreach (GameEnginePropertyList feedListItem in feedsPropertyList) {
                     if (!feedListItem.getBool("Enabled")) continue;
                     GameEngineNewsfeedFeed feed = new GameEngineNewsfeedFeed();

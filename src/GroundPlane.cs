@@ -20,8 +20,8 @@ public class GroundPlane : MonoBehaviour
 
                 // Raised slightly above the plane to avoid flicker on the surface.
                 position.y = transform.position.y + 0.001f;
-                GameObject gameObject = Instantiate(groundImpactPrefab.gameObject, position, Quaternion.identity) as GameObject;
-                Destroy(gameObject, 2f);
+                GameObject groundImpact = Instantiate(groundImpactPrefab.gameObject, position, Quaternion.identity) as GameObject;
+                Destroy(groundImpact, 2f);
 
                 lemming.OnGrounded();
             }
