@@ -30,11 +30,9 @@ public class GameEngineAnimatedCharacterMeshUVColorizer : MonoBehaviour
             {
                 for (int i = 0; i < colorizeParts.Length; i++)
                 {
-                    var colorPart = colorizeParts[i];
-
                     // The array index is the part, and the stored value is the colour index for
                     // that part.
-                    Colorize(i, colorPart);
+                    Colorize(i, colorizeParts[i]);
                 }
             }
         }
@@ -67,19 +65,19 @@ public class GameEngineAnimatedCharacterMeshUVColorizer : MonoBehaviour
         Rect partRect = new Rect(columnSizeNormalized * part, 1.0f - rowSizeNormalized, columnSizeNormalized, rowSizeNormalized);
         Vector2 colorOffset = new Vector2(0.0f, 1.0f - (colorIndex * rowSizeNormalized));
 
-        List<Vector2> u = new List<Vector2>();
-        newMesh.GetUVs(0, u);
+        List<Vector2> uvs = new List<Vector2>();
+        newMesh.GetUVs(0, uvs);
 
-        for (int i = 0; i < u.Count; i++)
+        for (int i = 0; i < uvs.Count; i++)
         {
             // Tests and offsets from the original UVs, so a second Colorize on the same part
             // replaces the earlier shift instead of adding to it.
             if (partRect.Contains(originalMesh.uv[i]))
             {
-                u[i] = originalMesh.uv[i] + colorOffset;
+                uvs[i] = originalMesh.uv[i] + colorOffset;
             }
         }
 
-        newMesh.SetUVs(0, u);
+        newMesh.SetUVs(0, uvs);
     }
 }

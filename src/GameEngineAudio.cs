@@ -53,7 +53,7 @@ public class GameEngineAudio : GameEngineSingleton<GameEngineAudio>
     {
         get
         {
-            return (_muteMusic || _muteAllAudio) ? false : true;
+            return !(_muteMusic || _muteAllAudio);
         }
     }
 

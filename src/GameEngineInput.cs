@@ -263,16 +263,12 @@ public class GameEngineInput : GameEngineSingleton<GameEngineInput> {
 	}
 	
 	public bool hasMouse { get {
-			var buildCfg = GameEngine.buildConfiguration;
-
-			return buildCfg.mouseSupported;
+			return GameEngine.buildConfiguration.mouseSupported;
 		}
 	}
 
 	public bool hasKeyboard { get {
-			var buildCfg = GameEngine.buildConfiguration;
-			
-			return buildCfg.keyboardSupported;
+			return GameEngine.buildConfiguration.keyboardSupported;
 		}
 	}
 

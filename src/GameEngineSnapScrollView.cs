@@ -88,14 +88,7 @@ public class GameEngineSnapScrollView : MonoBehaviour, IBeginDragHandler, IDragH
 
     public void RebuildContent()
     {
-        if(scrollRect.horizontal)
-        {
-            horizontal=true;
-        }
-        else
-        {
-            horizontal=false;
-        }
+        horizontal=scrollRect.horizontal;
 
         // These cached values let LateUpdate detect when a rebuild is needed.
         cachedScrollRectSize=scrollRectTransform.rect.size;
@@ -418,17 +411,17 @@ public class GameEngineSnapScrollView : MonoBehaviour, IBeginDragHandler, IDragH
         // update position if needed (after drag)
         if(lerp)
         {
-            float distance1 = Vector3.Distance(contentRectTransform.localPosition, lerpTarget);
+            float distanceBefore = Vector3.Distance(contentRectTransform.localPosition, lerpTarget);
             // The lerp factor uses unscaled time, so snapping still runs while timeScale is zero.
             // At 60 fps the factor is 0.25, which covers a quarter of the remaining distance each
             // frame.
             contentRectTransform.localPosition = Vector3.Lerp(contentRectTransform.localPosition, lerpTarget, 15 * Time.unscaledDeltaTime);
-            float distance2 = Vector3.Distance(contentRectTransform.localPosition, lerpTarget);
+            float distanceAfter = Vector3.Distance(contentRectTransform.localPosition, lerpTarget);
 
             // Snapping ends when within 1 unit of the anchor or when a step moved away from it.
             // The content is then set exactly onto the anchor, and the page is read back from that
             // position before raising PageChanged.
-            if (distance2 < 1f || distance1 < distance2)
+            if (distanceAfter < 1f || distanceBefore < distanceAfter)
             {
                 contentRectTransform.localPosition=lerpTarget;
                 lerp=false;

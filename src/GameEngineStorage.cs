@@ -37,8 +37,7 @@ public class GameEngineStorage : GameEngineSingleton<GameEngineStorage>
         string path=Path.Combine(Application.persistentDataPath, fileName);
 
         // fallback path inside the app's data directory
-        string internalPath=path;
-        internalPath="/data/data/" + Application.bundleIdentifier + "/files/" + fileName;
+        string internalPath="/data/data/" + Application.bundleIdentifier + "/files/" + fileName;
 
         try
         {
@@ -52,11 +51,11 @@ public class GameEngineStorage : GameEngineSingleton<GameEngineStorage>
                                                                     getDirMethod, 
                                                                     new jvalue[0]) ;
 
-                    IntPtr objClass2     = AndroidJNI.FindClass ("java/io/File");
-                    IntPtr getDirMethod2 = AndroidJNIHelper.GetMethodID (objClass2, "getAbsolutePath", "()Ljava/lang/String;");
+                    IntPtr fileClass     = AndroidJNI.FindClass ("java/io/File");
+                    IntPtr getAbsolutePathMethod = AndroidJNIHelper.GetMethodID (fileClass, "getAbsolutePath", "()Ljava/lang/String;");
 
                     path= AndroidJNI.CallStringMethod(filesDir, 
-                                                        getDirMethod2, 
+                                                        getAbsolutePathMethod, 
                                                         new jvalue[0]);
                     if(path!=null)
                     {
