@@ -11,8 +11,7 @@ using UnityEditor;
 
 
 [System.Serializable]
-public class
-        GameEngineBuildConfiguration
+public class GameEngineBuildConfiguration
 {
 
 

@@ -16,8 +16,7 @@ public class GameEngineBuildSettings : MonoBehaviour
         return (Resources.Load ("GameEngineBuildSettings") as GameObject).GetComponent<GameEngineBuildSettings> ();
     }
 
-    public GameEngineBuildConfiguration
-            GetActiveConfiguration()
+    public GameEngineBuildConfiguration GetActiveConfiguration()
     {
         foreach (var configuration in configurations)
         {

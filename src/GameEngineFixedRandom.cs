@@ -14,8 +14,7 @@ public class GameEngineFixedRandom
 	
     private static GameEngineFixedRandom instance;
 
-    public static GameEngineFixedRandom
-				Instance
+    public static GameEngineFixedRandom Instance
     {
         get
         {
@@ -28,11 +27,10 @@ public class GameEngineFixedRandom
 		}
     }
 
-	public void
-			Seed(int Seed)
-			{
-				holdrand = Seed;
-			}
+	public void Seed(int seed)
+	{
+		holdrand = seed;
+	}
 	
 	public int Random()
 	{
@@ -49,7 +47,7 @@ public class GameEngineFixedRandom
 		}
 		else
 		{
-			return from + (int)(Random() % (to - from + 1));
+			return from + Random() % (to - from + 1);
 		}
 	}
 

@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 
 
-    public class GameEnginePatch : GameEngineSingleton<GameEnginePatch> 
+public class GameEnginePatch : GameEngineSingleton<GameEnginePatch>
 {
 
     /// <summary>
